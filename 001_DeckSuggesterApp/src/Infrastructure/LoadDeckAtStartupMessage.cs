@@ -1,0 +1,11 @@
+using MyToolkit.Messaging;
+
+namespace DeckSuggester.App.Infrastructure
+{
+    /// <summary>
+    /// Message with no payload, sent through MyToolkit messaging.
+    /// </summary>
+    public class LoadDeckAtStartupMessage : CallbackMessage
+    {
+    }
+}
