@@ -78,6 +78,8 @@ namespace DeckSuggester.App
 
         private void StartOffline()
         {
+            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+
             Button b = new Button
             {
                 Text = "Try again",

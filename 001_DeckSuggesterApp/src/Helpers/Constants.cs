@@ -25,7 +25,7 @@ namespace DeckSuggester.App.Helpers
 			{
 				// On Windows platforms the width comes from the platform's IScreenWidth service,
 				// elsewhere from DeviceInfo.
-				if (Device.RuntimePlatform == Device.WinPhone || Device.RuntimePlatform == Device.UWP || Device.RuntimePlatform == Device.WinRT)
+				if (Device.RuntimePlatform == "WinPhone" || Device.RuntimePlatform == Device.UWP || Device.RuntimePlatform == "WinRT")
 				{
 				    return DependencyService.Get<IScreenWidth>().GetWidth();
 				}

@@ -5,6 +5,7 @@ using DeckSuggester.App.Infrastructure;
 using DeckSuggester.App.Interfaces;
 using DeckSuggester.App.Helpers;
 using DeckSuggester.Model;
+using MyToolkit.Messaging;
 
 namespace DeckSuggester.App.ViewModels
 {

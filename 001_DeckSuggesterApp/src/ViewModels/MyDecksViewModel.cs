@@ -124,7 +124,7 @@ namespace DeckSuggester.App.ViewModels
 
 					// Other view models are told the deck was removed, after the local list has
 					// been reloaded.
-					await Messenger.Default.SendAsync(new DecksDeletedMessage(deckInfoId));
+					await Messenger.Default.SendAsync(new DecksDeletedMessage(new[] { deckInfoId }));
 					UpdateUI();
 				}
 			}

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using System.Collections.Generic;
 using DeckSuggester.App.ViewModels;
 using Version.Plugin;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace DeckSuggester.App.Views
 {

@@ -1,0 +1,8 @@
+namespace DeckSuggester.App.Migrations
+{
+    public interface IMigration
+    {
+        bool Required(string withVersion);
+        void Execute();
+    }
+}
