@@ -15,6 +15,8 @@ namespace DeckSuggester.App
 		public MyApp ()
 		{
             AppStartTime = DateTime.Now;
+            // Before the first hits: migrations, the cards download and the start timing.
+            Services.AnalyticsService.Current.Init();
 
 			InitializeComponent();
 
@@ -121,8 +123,6 @@ namespace DeckSuggester.App
         protected override void OnStart()
         {
             // Handle when your app starts
-            Services.AnalyticsService.Current.Init();
-
             // After an offline start MainViewModel is still null, so there is nothing to load.
             if (!InstanceStarted)
             {

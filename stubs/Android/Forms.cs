@@ -78,8 +78,6 @@ namespace Xamarin.Forms.Platform.Android
 
         public static bool IsMainThread => Thread.CurrentThread == mainThread;
 
-        public static int PendingCount => mainQueue.Count;
-
         public static void Show(string line) => Console.WriteLine($"device: {line}");
 
         public static void Post(Action action) => mainQueue.Add(action);
@@ -206,14 +204,20 @@ namespace Xamarin.Forms.Platform.Android
 
         public void OpenUriAction(Uri uri) => AndroidDevice.Show($"opened {uri.OriginalString}");
 
+        private static readonly System.Collections.Generic.HashSet<Timer> timers = new System.Collections.Generic.HashSet<Timer>();
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
             timer = new Timer(state => AndroidDevice.Post(() =>
             {
                 if (!callback())
+                {
                     timer.Dispose();
+                    lock (timers) timers.Remove(timer);
+                }
             }), null, interval, interval);
+            lock (timers) timers.Add(timer);
         }
 
         public void QuitApplication() => AndroidDevice.StopMainLoop();

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.Content;
 using DeckSuggester.App.Droid;
 using Xamarin.Forms;
@@ -100,12 +101,7 @@ namespace AndroidHost
         /// <summary>Prints once the main thread has handled what the command set going.</summary>
         static void PrintLater()
         {
-            Timer timer = null;
-            timer = new Timer(state =>
-            {
-                timer.Dispose();
-                AndroidDevice.Post(PrintScreen);
-            }, null, 300, Timeout.Infinite);
+            Task.Delay(300).ContinueWith(task => AndroidDevice.Post(PrintScreen));
         }
 
         static void Tap(int number)
@@ -142,12 +138,6 @@ namespace AndroidHost
 
         static void PrintScreen()
         {
-            if (AndroidDevice.PendingCount > 0)
-            {
-                AndroidDevice.Post(PrintScreen);
-                return;
-            }
-
             numbered.Clear();
             var text = new StringBuilder("--- screen ---\n");
             var page = Application.Current?.MainPage;
@@ -163,6 +153,8 @@ namespace AndroidHost
         {
             if (element is VisualElement visual)
             {
+                // As a renderer would, once the element has a place on the screen.
+                visual.IsPlatformEnabled = true;
                 if (!visual.IsVisible)
                     return;
                 opacity *= visual.Opacity;
