@@ -12,7 +12,6 @@ namespace DeckSuggester.Tests
         const string Suggest = "button \"Suggest\"";
         const string Save = "button \"Save\"";
         const string ShareButton = "button \"Share\"";
-        const string FirstDeckCards = "8 cards of 26000001..26000008";
         const string SharedDeck = "26000001;26000002;26000003;26000004;26000005;26000006;26000007;26000008";
 
         static string MyDeck(string screen) => Between(screen, "label \"My Deck\"", "elixir.png");
@@ -20,6 +19,13 @@ namespace DeckSuggester.Tests
         static string MyCards(string screen) => Between(screen, "label \"My Cards\"", "label \"Forbidden Cards\"");
 
         static string Forbidden(string screen) => Between(screen, "label \"Forbidden Cards\"", null);
+
+        /// <summary>The count shown beside a rating icon.</summary>
+        static string Count(string screen, string icon)
+        {
+            var lines = screen.Split('\n').ToList();
+            return Regex.Match(lines[lines.FindIndex(line => line.Contains($"Icons.{icon}.png")) + 1], "label \"(.*)\"").Groups[1].Value;
+        }
 
         /// <summary>Taps Suggest and waits until the suggestion has been shown: Suggest is hidden while loading.</summary>
         static string SuggestDeck(AppSession app) => app.Tap(Suggest, Suggest);
@@ -115,8 +121,8 @@ namespace DeckSuggester.Tests
                 Assert.Equal(8, Regex.Matches(MyDeck(screen), "firstaid.png").Count);
                 Assert.Contains("label \"3.0\"", screen);
                 Assert.Contains("label \"★★★★☆\"", screen);
-                Assert.Contains("button \"14\" image DeckSuggester.App.Assets.Icons.like_inactive.png", screen);
-                Assert.Contains("button \"1\" image DeckSuggester.App.Assets.Icons.unlike_inactive.png", screen);
+                Assert.Equal("14", Count(screen, "like_inactive"));
+                Assert.Equal("1", Count(screen, "unlike_inactive"));
 
                 app.Tap("cards/09.png", "button \"Keep\"");
                 screen = app.Tap("button \"Keep\"", Suggest);
@@ -172,7 +178,7 @@ namespace DeckSuggester.Tests
                 app.WaitFor("tab About");
                 SuggestDeck(app);
                 var screen = app.Tap("Icons.like_inactive.png", "Icons.like.png");
-                Assert.Contains("button \"15\" image DeckSuggester.App.Assets.Icons.like.png", screen);
+                Assert.Equal("15", Count(screen, "like"));
                 var deck = JArray.Parse(app.ReadFile("DecksRepository/decks.json")).Single();
                 Assert.Equal("05_06_07_08_09_10_11_12", (string)deck["Id"]);
                 Assert.Equal(1, (int)deck["UserRating"]);
@@ -261,8 +267,8 @@ namespace DeckSuggester.Tests
                 app.AnswerButton(2);
                 app.WaitFor(Suggest);
                 var shown = app.Output.Split('\n').Where(line => line.StartsWith("device:")).ToList();
-                Assert.Contains(shown, line => line.StartsWith("device: started intent VIEW ") && line.EndsWith("copyDeck?deck=26000004;26000001;26000007;26000008;26000003;26000002;26000006;26000005")
-                    || line.Contains("copyDeck?deck=") && line.Contains("26000001") && line.StartsWith("device: started intent VIEW"));
+                var view = shown.Single(line => line.StartsWith("device: started intent VIEW "));
+                Assert.Equal(Enumerable.Range(26000001, 8), Regex.Match(view, @"copyDeck\?deck=([\d;]+)$").Groups[1].Value.Split(';').Select(int.Parse).OrderBy(id => id));
                 Assert.Contains("device: opened http://www.decks.example/drafter.html?deck=01_02_03_04_05_06_07_08", shown);
                 Assert.Contains(shown, line => line.StartsWith("device: started intent CHOOSER") && line.Contains("(SEND text/plain TEXT=\"https://") && line.Contains("deck=") && line.Contains("26000008"));
             }

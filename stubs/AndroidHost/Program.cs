@@ -116,10 +116,10 @@ namespace AndroidHost
                     tabs.CurrentPage = page;
                     return;
                 case Button button:
-                    if (button.IsEnabled)
+                    if (IsEnabled(button))
                         ((IButtonController)button).SendClicked();
                     else
-                        AndroidDevice.Show("the button is not enabled");
+                        AndroidDevice.Show("it is not enabled");
                     return;
             }
 
@@ -128,7 +128,10 @@ namespace AndroidHost
                 var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (tap != null)
                 {
-                    tap.SendTapped((View)e);
+                    if (IsEnabled(e))
+                        tap.SendTapped((View)e);
+                    else
+                        AndroidDevice.Show("it is not enabled");
                     return;
                 }
             }
@@ -190,7 +193,7 @@ namespace AndroidHost
                     return;
                 case Button button:
                     var image = button.ImageSource == null ? string.Empty : $" image {Describe(button.ImageSource)}";
-                    Add(text, button, $"button \"{button.Text}\"{image}{(button.IsEnabled ? string.Empty : " (disabled)")}", opacity);
+                    Add(text, button, $"button \"{button.Text}\"{image}", opacity);
                     return;
                 case Image picture:
                     Add(text, picture, $"image {Describe(picture.Source)}", opacity);
@@ -207,8 +210,13 @@ namespace AndroidHost
         static void Add(StringBuilder text, Element element, string description, double opacity)
         {
             numbered.Add(element);
-            text.AppendLine($"[{numbered.Count}] {description}{(opacity < 1 ? $" (opacity {opacity:0.##})" : string.Empty)}");
+            var state = IsEnabled(element) ? string.Empty : " (disabled)";
+            text.AppendLine($"[{numbered.Count}] {description}{state}{(opacity < 1 ? $" (opacity {opacity:0.##})" : string.Empty)}");
         }
+
+        /// <summary>An element is enabled while it and every element that holds it are.</summary>
+        static bool IsEnabled(Element element) =>
+            element == null || ((element as VisualElement)?.IsEnabled ?? true) && IsEnabled(element.Parent);
 
         static string Describe(ImageSource source)
         {
