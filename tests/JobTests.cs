@@ -75,6 +75,18 @@ namespace DeckSuggester.Tests
         }
 
         [Fact]
+        public void AFailingMigrationIsReportedAndNotRetried()
+        {
+            using (var app = new AppSession(prepare: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "settings.json"),
+                       "{ \"MyDecks\": \"not a list of decks\" }")))
+            {
+                app.WaitFor("tab About");
+                Assert.Equal("2.0.0", (string)JObject.Parse(app.ReadFile("settings.json"))["Version"]);
+                Assert.Contains(app.ReadFile("analytics.log").Split('\n'), hit => hit.StartsWith("exception fatal | ") && hit.Contains("StackTrace:"));
+            }
+        }
+
+        [Fact]
         public void SortedCardsMoveOneLevelAtATimeAndComeBackAtTheNextStart()
         {
             string appData;
