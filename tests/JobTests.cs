@@ -295,14 +295,9 @@ namespace DeckSuggester.Tests
                 // Opens on the highest arena among my cards (card 14, arena 5).
                 var screen = app.Tap("tab Top Decks", "label \"Arena 5\"");
                 Assert.Contains("label \"14 likes\"", screen);
-                screen = app.Tap("button \"<\"", "label \"Arena 4\"");
-                app.Send("tap " + app.Number("button \">\""));
-                app.WaitFor("label \"Arena 5\"");
-                for (var arena = 6; arena <= 9; arena++)
-                {
-                    app.Send("tap " + app.Number("button \">\""));
-                    app.WaitFor(arena < 9 ? $"label \"Arena {arena}\"" : "label \"Arena 9+\"");
-                }
+                app.Tap("button \"<\"", "label \"Arena 4\"");
+                for (var arena = 5; arena <= 9; arena++)
+                    app.Tap("button \">\"", arena < 9 ? $"label \"Arena {arena}\"" : "label \"Arena 9+\"");
 
                 screen = app.Tap("button \">\"", "label \"Competitive\"");
                 Assert.Contains("button \">\" (disabled)", screen);
@@ -354,7 +349,7 @@ namespace DeckSuggester.Tests
         [Fact]
         public void AnalyticsHitsCarryThePerInstallClientId()
         {
-            string appData;
+            string appData, clientId;
             using (var app = new AppSession())
             {
                 appData = app.AppData;
@@ -363,21 +358,24 @@ namespace DeckSuggester.Tests
                 app.Tap("tab My Deck", "tab My Deck (current)");
                 SuggestDeck(app);
                 app.Tap("Icons.like_inactive.png", "Icons.like.png");
-            }
+                app.Quit();
 
-            var clientId = (string)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(appData, "settings.json")))["ClientID"];
-            var hits = System.IO.File.ReadAllLines(System.IO.Path.Combine(appData, "analytics.log"));
-            Assert.All(hits, hit => Assert.EndsWith($"[Dr.Decks v2.0.0 tid=UA-XXXXXXXX-X cid={clientId}]", hit));
-            Assert.Contains(hits, hit => hit.StartsWith("view Favorites"));
-            Assert.Contains(hits, hit => hit.StartsWith("timing Timing Category | App started | v2.0.0"));
-            Assert.Contains(hits, hit => hit.StartsWith("event UserRatedDeck | Good | 05_06_07_08_09_10_11_12 | 1"));
+                clientId = ClientId(app);
+                var hits = app.ReadFile("analytics.log").Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+                Assert.All(hits, hit => Assert.EndsWith($"[Dr.Decks v2.0.0 tid=UA-XXXXXXXX-X cid={clientId}]", hit));
+                Assert.Contains(hits, hit => hit.StartsWith("view Favorites"));
+                Assert.Contains(hits, hit => hit.StartsWith("timing Timing Category | App started | v2.0.0"));
+                Assert.Contains(hits, hit => hit.StartsWith("event UserRatedDeck | Good | 05_06_07_08_09_10_11_12 | 1"));
+            }
 
             using (var app = new AppSession(appData: appData))
             {
                 app.WaitFor("tab About");
+                app.Quit();
+                Assert.Equal(clientId, ClientId(app));
             }
-
-            Assert.Equal(clientId, (string)JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(appData, "settings.json")))["ClientID"]);
         }
+
+        static string ClientId(AppSession app) => (string)JObject.Parse(app.ReadFile("settings.json"))["ClientID"];
     }
 }
