@@ -22,26 +22,21 @@ namespace MyToolkit.Messaging
     public class CallbackMessageResult<T>
     {
         public MessageResult Result { get; set; }
-        public T Value { get; set; }
     }
 
     /// <summary>A message whose receiver may report back with CallSuccessCallback.</summary>
     public class CallbackMessage
     {
-        internal Action<object> SuccessCallback;
+        internal Action SuccessCallback;
 
         public void CallSuccessCallback()
         {
-            SuccessCallback?.Invoke(null);
+            SuccessCallback?.Invoke();
         }
     }
 
     public class CallbackMessage<T> : CallbackMessage
     {
-        public void CallSuccessCallback(T result)
-        {
-            SuccessCallback?.Invoke(result);
-        }
     }
 
     public class Messenger
@@ -69,8 +64,7 @@ namespace MyToolkit.Messaging
         public Task<CallbackMessageResult<T>> SendAsync<T>(CallbackMessage<T> message)
         {
             var completion = new TaskCompletionSource<CallbackMessageResult<T>>();
-            message.SuccessCallback = value => completion.TrySetResult(
-                new CallbackMessageResult<T> { Result = MessageResult.Ok, Value = value is T t ? t : default(T) });
+            message.SuccessCallback = () => completion.TrySetResult(new CallbackMessageResult<T> { Result = MessageResult.Ok });
             if (Deliver(message) == 0)
             {
                 completion.TrySetResult(new CallbackMessageResult<T> { Result = MessageResult.Cancel });
@@ -145,17 +139,6 @@ namespace MyToolkit.Command
 
         public void Execute(object parameter) => execute(Cast(parameter));
 
-        public bool TryExecute(T parameter)
-        {
-            if (!CanExecute(parameter))
-            {
-                return false;
-            }
-
-            execute(parameter);
-            return true;
-        }
-
         public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         private static T Cast(object parameter) => parameter is T value ? value : default(T);
@@ -203,8 +186,6 @@ namespace MyToolkit.Collections
     public interface IObservableCollectionView
     {
         bool IsTracking { get; set; }
-
-        void Refresh();
     }
 
     /// <summary>

@@ -58,16 +58,6 @@ namespace PCLStorage
         public Task<IFolder> CreateFolderAsync(string desiredName, CreationCollisionOption option)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (Directory.Exists(path) && option == CreationCollisionOption.FailIfExists)
-            {
-                throw new IOException($"{path} exists");
-            }
-
-            if (Directory.Exists(path) && option == CreationCollisionOption.ReplaceExisting)
-            {
-                Directory.Delete(path, true);
-            }
-
             Directory.CreateDirectory(path);
             return Task.FromResult<IFolder>(new LocalFolder(path));
         }
@@ -75,11 +65,6 @@ namespace PCLStorage
         public Task<IFile> CreateFileAsync(string desiredName, CreationCollisionOption option)
         {
             var path = System.IO.Path.Combine(Path, desiredName);
-            if (File.Exists(path) && option == CreationCollisionOption.FailIfExists)
-            {
-                throw new IOException($"{path} exists");
-            }
-
             if (!File.Exists(path) || option == CreationCollisionOption.ReplaceExisting)
             {
                 File.WriteAllText(path, string.Empty);
