@@ -154,15 +154,15 @@ namespace DeckSuggester.App.ViewModels
 
         /// <summary>
         /// Only one result is requested, and it is used for the rating figures of the deck now
-        /// shown.
+        /// shown; a deck that the server doesn't know shows no ratings.
         /// </summary>
         private async Task GetCurrentDeckInfo(IEnumerable<Card> cards)
         {
             var cardContract = (await DeckInformationProvider.GetInfo(cards, null, 0, 1)).FirstOrDefault();
 
-            Likes = cardContract.Likes;
-            DontLikes = cardContract.DontLikes;
-            Power = cardContract.Power;
+            Likes = cardContract?.Likes ?? 0;
+            DontLikes = cardContract?.DontLikes ?? 0;
+            Power = cardContract?.Power ?? 0;
 
             UpdateUI();
         }
