@@ -89,10 +89,10 @@ namespace DeckSuggester.App.ViewModels
         {
 
             // The direction string is parsed as a signed step, for example "-1" or "1"; arenaToBe
-            // must stay in 1 to 10.
+            // must stay in 1 to 10, and there is no arena to change to until the decks are loaded.
             var arenaToBe = this.CurrentArenaNumber + Convert.ToInt16(direction);
 
-            return arenaToBe >= 1 && arenaToBe <= 10;
+            return this.AllArenas.Any() && arenaToBe >= 1 && arenaToBe <= 10;
         }
 
         SelectionHandler<DeckViewModel, DeckSelectionChangedMessage> selectionHandler;
@@ -131,18 +131,20 @@ namespace DeckSuggester.App.ViewModels
 
         void LoadTopDecks()
         {
-            // Items are added from a background thread while the UI may read the list.
+            // The arenas are gathered on a background thread and added on the main thread, where
+            // the UI reads the list.
             this.AllArenas.Clear();
 
             if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
             {
                 // Runs in the background and nothing observes the task, so a network or parse
-                // failure leaves AllArenas partly filled with no error shown. Without a connection
+                // failure leaves AllArenas empty with no error shown. Without a connection
                 // nothing is loaded at all.
                 Task.Run(async () =>
                 {
                     using (var client = new HttpClient())
                     {
+                        var arenas = new List<ArenaViewModel>();
                         var rawResult = await client.GetStringAsync(TopDecksDataUrl);
                         dynamic json = JsonConvert.DeserializeObject(rawResult);
                         var index = 1;
@@ -179,7 +181,7 @@ namespace DeckSuggester.App.ViewModels
                                 var viewModel = new ArenaViewModel(index, index < 9 ? $"Arena {index}" : "Arena 9+");
                                 viewModel.AddRange(decks);
 
-                                this.AllArenas.Add(viewModel);
+                                arenas.Add(viewModel);
                                 index++;
                             }
                         }
@@ -203,20 +205,26 @@ namespace DeckSuggester.App.ViewModels
                         }
 
                         competitive.AddRange(competitiveList);
-                        this.AllArenas.Add(competitive);
+                        arenas.Add(competitive);
 
-                        try
+                        // The bound properties and commands change on the main thread.
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {
-                            // Opens on the highest arena among the player's cards; Max throws on
-                            // an empty collection, which lands on arena 1.
-                            this.CurrentArenaNumber = this.suggestDeckViewModel.MyCards.Max(c => c.Card.Arena);
-                        }
-                        catch
-                        { 
-                            this.CurrentArenaNumber = 1; 
-                        }
+                            this.AllArenas.AddRange(arenas);
 
-                        this.UpdateUI();
+                            try
+                            {
+                                // Opens on the highest arena among the player's cards; Max throws on
+                                // an empty collection, which lands on arena 1.
+                                this.CurrentArenaNumber = this.suggestDeckViewModel.MyCards.Max(c => c.Card.Arena);
+                            }
+                            catch
+                            { 
+                                this.CurrentArenaNumber = 1; 
+                            }
+
+                            this.UpdateUI();
+                        });
                     }
                 });
             }
@@ -232,8 +240,7 @@ namespace DeckSuggester.App.ViewModels
             try
             {
                 // Clamped to the last loaded arena, so a number past what the feed delivered shows
-                // the final entry. Before loading finishes AllArenas is empty, ElementAt throws,
-                // and the finally block still rebuilds the selection handler.
+                // the final entry. The arena buttons stay disabled until AllArenas is loaded.
                 this.CurrentArena = this.AllArenas.ElementAt(Math.Min(this.CurrentArenaNumber - 1, this.AllArenas.Count - 1));
             }
             finally
