@@ -141,9 +141,19 @@ namespace DeckSuggester.App.Infrastructure
                 var file = FileSystem.Current.LocalStorage.CreateFolderAsync(Folder, CreationCollisionOption.OpenIfExists).Result
                     .CreateFileAsync(File, CreationCollisionOption.OpenIfExists).Result;
 
-                // An empty file deserializes to null and becomes an empty store; two saved decks
-                // with the same Id make ToDictionary throw.
-                decksDictionary = new ConcurrentDictionary<string, DeckInfo>((JsonConvert.DeserializeObject<List<DeckInfo>>(file.ReadAllTextAsync().Result) ?? new List<DeckInfo>()).ToDictionary(info => info.Id));
+                // An empty file deserializes to null and becomes an empty store; of decks saved
+                // with the same Id the last is kept. A file that can't be read is reported and
+                // the store starts empty, so readers don't wait for it.
+                try
+                {
+                    decksDictionary = new ConcurrentDictionary<string, DeckInfo>((JsonConvert.DeserializeObject<List<DeckInfo>>(file.ReadAllTextAsync().Result) ?? new List<DeckInfo>()).GroupBy(info => info.Id).ToDictionary(decks => decks.Key, decks => decks.Last()));
+                }
+                catch (Exception ex)
+                {
+                    AnalyticsService.Current.TrackException(ex.Message);
+                    decksDictionary = new ConcurrentDictionary<string, DeckInfo>();
+                }
+
                 readyEvent.Set();
             }
         }
