@@ -30,7 +30,7 @@ namespace DeckSuggester.Tests
         readonly List<string> lines = new List<string>();
         int seen;
 
-        public AppSession(string share = null, bool offline = false, string appData = null, Action<string> prepare = null)
+        public AppSession(string share = null, bool offline = false, string appData = null, Action<string> prepare = null, bool withServer = true)
         {
             this.offline = offline;
             AppData = appData ?? Directory.CreateTempSubdirectory("decks-").FullName;
@@ -40,8 +40,12 @@ namespace DeckSuggester.Tests
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            server = Start("DeckServer", Port.ToString());
-            server.StandardOutput.ReadLine();
+            if (withServer)
+            {
+                server = Start("DeckServer", Port.ToString());
+                server.StandardOutput.ReadLine();
+            }
+
             var arguments = share == null ? string.Empty : $"--share \"{share}\"";
             host = Start("AndroidHost", arguments);
             host.StandardInput.AutoFlush = true;
@@ -148,7 +152,7 @@ namespace DeckSuggester.Tests
         public void Dispose()
         {
             Quit();
-            server.Kill(true);
+            server?.Kill(true);
         }
 
         void Read()

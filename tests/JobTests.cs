@@ -44,6 +44,14 @@ namespace DeckSuggester.Tests
                 Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 14 }, Cards(MyCards(screen)).OrderBy(id => id));
                 Assert.Equal(new[] { 13, 15, 16, 17, 18, 19, 20, 21, 22 }, Cards(Forbidden(screen)).OrderBy(id => id));
             }
+
+            // A decks file that can't be read is reported, and the app starts with no favourites.
+            using (var app = new AppSession(prepare: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, "DecksRepository")).FullName, "decks.json"), "[ { \"Id\": \"01_02")))
+            {
+                app.WaitFor("tab About");
+                Assert.Contains("No favorites yet", app.Tap("tab Favorites", "tab Favorites (current)"));
+                Assert.Contains(app.ReadFile("analytics.log").Split('\n'), hit => hit.StartsWith("exception fatal | "));
+            }
         }
 
         [Fact]
@@ -62,9 +70,11 @@ namespace DeckSuggester.Tests
         public void FirstStartMovesOldFavouritesIntoTheDecksFile()
         {
             using (var app = new AppSession(prepare: folder => System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "settings.json"),
-                       "{ \"MyDecks\": [ { \"Id\": \"4f1c8e1a-7a43-4d7e-9a55-0e7d6a1f2b3c\", \"Cards\": [ 8, 7, 6, 5, 4, 3, 2, 1 ] } ] }")))
+                       "{ \"MyDecks\": [ { \"Id\": \"4f1c8e1a-7a43-4d7e-9a55-0e7d6a1f2b3c\", \"Cards\": [ 8, 7, 6, 5, 4, 3, 2, 1 ] }, " +
+                       "{ \"Id\": \"9b2d7f3c-1e5a-4c8b-b6d4-2a9e0f7c5d18\", \"Cards\": [ 1, 2, 3, 4, 5, 6, 7, 8 ] } ] }")))
             {
                 app.WaitFor("tab About");
+                // The same deck kept twice becomes one favourite.
                 var screen = app.Tap("tab Favorites", "tab Favorites (current)");
                 Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, Cards(screen));
                 var settings = JObject.Parse(app.ReadFile("settings.json"));
@@ -225,10 +235,10 @@ namespace DeckSuggester.Tests
         [Fact]
         public void FavoritesEditShareAndDeleteTheSelectedDeck()
         {
-            using (var app = new AppSession())
+            // The shared deck is one that the server has no ratings for.
+            using (var app = new AppSession(share: "26000001;26000002;26000003;26000004;26000005;26000006;26000007;26000009"))
             {
                 app.WaitFor("tab About");
-                SuggestDeck(app);
                 app.Tap(Save, "heart64.png (disabled)");
                 SuggestDeck(app);
                 app.Tap(Save, "heart64.png (disabled)");
@@ -238,10 +248,10 @@ namespace DeckSuggester.Tests
                 screen = app.Tap("cards/01.png", "button \"Edit\"");
                 Assert.Single(screen.Split('\n'), line => line.Contains("button \"Delete\""));
                 screen = app.Tap("button \"Edit\"", "tab My Deck (current)");
-                var edited = Cards(MyDeck(screen)).OrderBy(id => id).ToList();
-                Assert.Contains(1, edited);
-                Assert.Equal(8, edited.Distinct().Count());
-                Assert.DoesNotContain(0, edited);
+                Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 9 }, Cards(MyDeck(screen)).OrderBy(id => id));
+                screen = app.WaitFor("label \"0\"");
+                Assert.Equal("0", Count(screen, "like_inactive"));
+                Assert.Equal("0", Count(screen, "unlike_inactive"));
 
                 app.Tap("tab Favorites", "tab Favorites (current)");
                 app.Tap("cards/01.png", ShareButton);
@@ -306,6 +316,15 @@ namespace DeckSuggester.Tests
                 app.Tap("cards/21.png", "button \"Edit\"");
                 screen = app.Tap("button \"Edit\"", "tab My Deck (current)");
                 Assert.Equal(new[] { 1, 3, 12, 16, 17, 18, 21, 22 }, Cards(MyDeck(screen)).OrderBy(id => id));
+            }
+
+            // Without the server there are no arenas to change to.
+            using (var app = new AppSession(withServer: false))
+            {
+                app.WaitFor("tab About");
+                Assert.Contains("button \">\" (disabled)", app.Tap("tab Top Decks", "tab Top Decks (current)"));
+                app.Tap("button \">\"", "tab Top Decks (current)");
+                Assert.Contains("device: it is not enabled", app.Output);
             }
         }
 
