@@ -42,7 +42,6 @@ namespace DeckSuggester.App.Droid
 		{
 			if (intentToProcess != null)
 			{
-				var subject = intentToProcess.Extras?.GetString(Android.Content.Intent.ExtraSubject);
 				var text = intentToProcess.Extras?.GetString(Android.Content.Intent.ExtraText);
 
 				// Null, empty or whitespace text is ignored, leaving the stored DeckId unchanged.
