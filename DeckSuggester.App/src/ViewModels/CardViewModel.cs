@@ -100,10 +100,10 @@ namespace DeckSuggester.App.ViewModels
         }
 
         /// <summary>
-        /// Moving down is bounded by Control; the cast compares enum order, so levels must be
+        /// Moving down is bounded by Control; this compares enum order, so levels must be
         /// declared Current first and Control last.
         /// </summary>
-        private bool CanExecuteMoveDown() => (int)Level < (int)CardsLevel.Control && !IsEmpty;
+        private bool CanExecuteMoveDown() => Level < CardsLevel.Control && !IsEmpty;
 
         private void ExecuteMoveDown()
         {
@@ -115,7 +115,7 @@ namespace DeckSuggester.App.ViewModels
         /// <summary>
         /// Moving up stops at Current, so a card never returns to NotSet.
         /// </summary>
-        private bool CanExecuteMoveUp() => (int)Level > (int)CardsLevel.Current && !IsEmpty;
+        private bool CanExecuteMoveUp() => Level > CardsLevel.Current && !IsEmpty;
 
         private void ExecuteMoveUp()
         {
