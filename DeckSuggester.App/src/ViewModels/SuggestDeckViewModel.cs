@@ -365,10 +365,10 @@ namespace DeckSuggester.App.ViewModels
         {
             var selectedCardLevel = selectionHandler.SelectedItems.FirstOrDefault()?.Level;
             if (selectedCardLevel != null)
-                foreach (var sc in selectionHandler.SelectedItems)
+                foreach (var selectedCard in selectionHandler.SelectedItems)
                 {
-                    sc.Level = sc.Level + 1;
-                    sc.IsSuggested = false;
+                    selectedCard.Level = selectedCard.Level + 1;
+                    selectedCard.IsSuggested = false;
                 }
             
             ExecuteCancelSelection();
@@ -410,9 +410,9 @@ namespace DeckSuggester.App.ViewModels
         {
             var selectedCardLevel = selectionHandler.SelectedItems.FirstOrDefault()?.Level;
             if (selectedCardLevel != null)
-                foreach (var sc in selectionHandler.SelectedItems)
+                foreach (var selectedCard in selectionHandler.SelectedItems)
                 {
-                    sc.Level = sc.Level - 1;
+                    selectedCard.Level = selectedCard.Level - 1;
                 }
 
             ExecuteCancelSelection();
@@ -453,8 +453,7 @@ namespace DeckSuggester.App.ViewModels
         {
             if (CurrentCards.Count(c => !c.IsEmpty) >= 0)
             {
-                var selectionHandler1 = selectionHandler;
-                if (selectionHandler1 != null && !selectionHandler1.SelectedItems.Any())
+                if (selectionHandler != null && !selectionHandler.SelectedItems.Any())
                     return true;
             }
 
@@ -501,14 +500,14 @@ namespace DeckSuggester.App.ViewModels
 
             RefreshCardsCollections();
 
-            var ccards = CurrentCards.Where(c => !c.IsEmpty && !c.IsSuggested).Select(c => c.Card).ToList();
+            var fixedCards = CurrentCards.Where(c => !c.IsEmpty && !c.IsSuggested).Select(c => c.Card).ToList();
 
             // New results are fetched five at a time once one result or none remains. decksToSkip
             // moves forward by the same amount, so for example the second request starts at offset
             // 5.
             if (cardsQueue.Count <= 1)
             {
-                foreach (var cardContract in await DeckInformationProvider.GetInfo(ccards, AvailableCards.Select(x => x.Card), decksToSkip, 5))
+                foreach (var cardContract in await DeckInformationProvider.GetInfo(fixedCards, AvailableCards.Select(x => x.Card), decksToSkip, 5))
                 {
                     cardsQueue.Enqueue(cardContract);
                 }
@@ -516,18 +515,18 @@ namespace DeckSuggester.App.ViewModels
                 decksToSkip += 5;
             }
 
-            CardContract cc;
-            if (cardsQueue.TryDequeue(out cc))
+            CardContract suggestion;
+            if (cardsQueue.TryDequeue(out suggestion))
             {
                 // The contract only holds card IDs, so the IDs are looked up in the repository.
                 // Only cards that are not already current are marked as suggested.
-                var d = new Deck(DeckSuggester.App.Infrastructure.CardsRepository.Cards.Where(c => cc.CardsIds.Contains(c.Id)).ToList());
+                var suggestedDeck = new Deck(DeckSuggester.App.Infrastructure.CardsRepository.Cards.Where(c => suggestion.CardsIds.Contains(c.Id)).ToList());
 
-                Likes = cc.Likes;
-                DontLikes = cc.DontLikes;
-                Power = cc.Power;
+                Likes = suggestion.Likes;
+                DontLikes = suggestion.DontLikes;
+                Power = suggestion.Power;
 
-                var newCards = d.Cards.Except(ccards);
+                var newCards = suggestedDeck.Cards.Except(fixedCards);
 
                 // Level changes and UpdateUI run on the main thread because this method continues
                 // after an await and changes collections bound to the view. Loading is reset only
@@ -721,18 +720,18 @@ namespace DeckSuggester.App.ViewModels
                     var matches = Regex.Matches(deckData, @"(\d{8});?", RegexOptions.Singleline);
                     var cardIds = new List<int>();
 
-                    foreach (var id in matches)
+                    foreach (Match match in matches)
                     {
-                        var card = CardsRepository.GetByGameId(Int32.Parse(((Match)id).Groups[1].Value));
+                        var card = CardsRepository.GetByGameId(Int32.Parse(match.Groups[1].Value));
                         if (card != null)
                             cardIds.Add(card.Id);
                     }
 
                     using (TrackingSuppressor.SuppressTrackingFor(CurrentCards))
                     {
-                        // The current cards (level 0) are moved down before the linked cards are
-                        // marked Current, so the link replaces the deck.
-                        AllCards.Where(c => c.Level == 0 && !c.IsEmpty).ForEach(c => c.MoveDownCommand.TryExecute());
+                        // The current cards are moved down before the linked cards are marked
+                        // Current, so the link replaces the deck.
+                        AllCards.Where(c => c.Level == CardsLevel.Current && !c.IsEmpty).ForEach(c => c.MoveDownCommand.TryExecute());
 
                         AllCards.Where(c => cardIds.Contains(c.Card?.Id ?? -1))
                     .ForEach(x =>
