@@ -54,9 +54,9 @@ namespace DeckSuggester.App
             // Reuse the existing view model so state survives a repeated StartConnected.
             MainViewModel = MainViewModel == null ? new ViewModels.MainViewModel() : MainViewModel;
 
-            var c = new NavigationPage(new DeckSuggester.App.Views.MainView());
-            c.BindingContext = MainViewModel;
-            MainPage = c;
+            var navigationPage = new NavigationPage(new DeckSuggester.App.Views.MainView());
+            navigationPage.BindingContext = MainViewModel;
+            MainPage = navigationPage;
 
             if (!InstanceStarted)
             {
@@ -67,9 +67,8 @@ namespace DeckSuggester.App
                 });
             }
 
-            // This must follow the MainPage assignment. It expects MainView to be a TabbedPage;
-            // otherwise null is passed.
-            MainViewModel.UpdateToolbarHandlers((((Xamarin.Forms.Application.Current.MainPage as NavigationPage).CurrentPage) as TabbedPage));
+            // It expects MainView to be a TabbedPage; otherwise null is passed.
+            MainViewModel.UpdateToolbarHandlers(navigationPage.CurrentPage as TabbedPage);
 
             MyToolkit.Messaging.Messenger.Default.SendAsync(new AppReadyMessage());
 
@@ -82,7 +81,7 @@ namespace DeckSuggester.App
         {
             Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
 
-            Button b = new Button
+            Button tryAgainButton = new Button
             {
                 Text = "Try again",
                 HorizontalOptions = LayoutOptions.Center,
@@ -90,7 +89,7 @@ namespace DeckSuggester.App
             };
 
             // If still offline, a tap does nothing and the prompt stays.
-            b.Clicked += (sender, args) =>
+            tryAgainButton.Clicked += (sender, args) =>
             {
                 if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
                 {
@@ -113,7 +112,7 @@ namespace DeckSuggester.App
 
                             Text = "Unable to connect with the server. Check your internet connection and try again."
                         },
-                        b
+                        tryAgainButton
                     },
                     Orientation = StackOrientation.Vertical
                 }

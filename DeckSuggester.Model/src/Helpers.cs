@@ -9,10 +9,10 @@ namespace DeckSuggester.Model
         /// </summary>
         public static bool ScrambledEquals<T>(this IEnumerable<T> list1, IEnumerable<T> list2)
         {
-            var i1 = new HashSet<T>(list1);
-            var i2 = new HashSet<T>(list2);
+            var set1 = new HashSet<T>(list1);
+            var set2 = new HashSet<T>(list2);
 
-            return i1.SetEquals(i2);
+            return set1.SetEquals(set2);
         }
     }
 }

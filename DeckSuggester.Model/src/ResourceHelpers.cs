@@ -39,9 +39,9 @@ namespace DeckSuggester.Model
         /// </summary>
         public static IEnumerable<Card> GetAllCards()
         {
-            using (var stream = new StreamReader(GetEmbeddedDataResource(GetCardDataResourceName("cards"))))
+            using (var reader = new StreamReader(GetEmbeddedDataResource(GetCardDataResourceName("cards"))))
             {
-                return JsonConvert.DeserializeObject<List<Card>>(stream.ReadToEnd());
+                return JsonConvert.DeserializeObject<List<Card>>(reader.ReadToEnd());
             }
         }
     }

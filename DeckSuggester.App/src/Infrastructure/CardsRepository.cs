@@ -40,19 +40,19 @@ namespace DeckSuggester.App.Infrastructure
                             // stream it can seek.
                             zip.CopyTo(archive);
 
-                            using (var zip2 = new ZipArchive(archive))
+                            using (var zipArchive = new ZipArchive(archive))
                             {
                                 // Only the first entry named cards.json, in any letter case, is
                                 // read; without one the list stays unchanged.
-                                var entryList = zip2.Entries.FirstOrDefault(x => x.Name.ToLowerInvariant() == "cards.json");
-                                if (entryList != null)
+                                var cardsEntry = zipArchive.Entries.FirstOrDefault(x => x.Name.ToLowerInvariant() == "cards.json");
+                                if (cardsEntry != null)
                                 {
-                                    using (var stream = new StreamReader(entryList.Open()))
+                                    using (var reader = new StreamReader(cardsEntry.Open()))
                                     {
                                         // The list is cleared and refilled in place, so callers
                                         // holding Cards see the new content.
                                         Cards.Clear();
-                                        Cards.AddRange(JsonConvert.DeserializeObject<List<Card>>(stream.ReadToEnd()));
+                                        Cards.AddRange(JsonConvert.DeserializeObject<List<Card>>(reader.ReadToEnd()));
                                     }
                                 }
                             }
@@ -68,9 +68,8 @@ namespace DeckSuggester.App.Infrastructure
 
         public static Card GetByGameId(int gameId)
         {
-            var card = Cards.FirstOrDefault(x => x.GameId == gameId);
             // Returns null when no card has this game id.
-            return card ?? null;
+            return Cards.FirstOrDefault(x => x.GameId == gameId);
         }
     }
 }

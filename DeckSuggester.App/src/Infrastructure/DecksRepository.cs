@@ -98,7 +98,7 @@ namespace DeckSuggester.App.Infrastructure
         private void CreateOrUpdateCore(DeckInfo deck)
         {
             // A deck with the same Id is replaced by the given object.
-            decksDictionary.AddOrUpdate(deck.Id, deck, (oldv, newv) => deck);
+            decksDictionary.AddOrUpdate(deck.Id, deck, (id, oldDeck) => deck);
         }
 
         private async void Save()

@@ -91,8 +91,7 @@ namespace DeckSuggester.App.ViewModels
 
 			foreach (var deckInfo in DecksRepository.Instance.GetFavoriteDecks())
 			{
-				var vm = DeckViewModel.From(deckInfo);
-				Decks.Add(vm);
+				Decks.Add(DeckViewModel.From(deckInfo));
 				// IsDecksEmpty is raised after each add and again after the loop so an empty
 				// result also refreshes.
 				RaisePropertyChanged(()=>IsDecksEmpty);
